@@ -12,6 +12,7 @@ public class SetResolution : MonoBehaviour
     void Start()
     {
         Screen.SetResolution((int)resolution.x, (int)resolution.y, true);
+        AdjustAspectRatio();
     }
 
     private void AdjustAspectRatio()
