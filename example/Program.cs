@@ -24,7 +24,7 @@ public static class Program
         Engine.RegisterScene("MainMenu", MainMenu);
         Engine.RegisterScene("House", House);
         SceneManager.LoadScene("MainMenu");
-        Engine.Step();
+        Engine.Run(2);
         PrintChangedTexts();
 
         string line;
@@ -35,7 +35,7 @@ public static class Program
             string[] names = words.Where(w => !int.TryParse(w, out _)).ToArray();
             foreach (string name in names.Where(n => n.StartsWith("click:")))
             {
-                Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name.Substring(6));
+                Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name.Substring(6));
                 if (button != null) button.onClick.Invoke();
                 else Console.WriteLine("No button named " + name.Substring(6));
             }
@@ -59,7 +59,7 @@ public static class Program
 
     private static void PrintChangedTexts()
     {
-        foreach (TMP_Text text in Object.FindObjectsOfType<TMP_Text>())
+        foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
         {
             Canvas canvas = null;
             for (Transform t = text.transform; t != null && canvas == null; t = t.parent) canvas = t.GetComponent<Canvas>();

@@ -206,4 +206,4 @@ namespace UnityEngine
     }
 }
 
-namespace UnityEngine.Playables { }
+namespace UnityEngine.Playables { internal class Namespace { } }

@@ -35,10 +35,15 @@ public class GameClassTests : GameTest
     }
 
     [Fact]
-    public void DoorTurnsOverTheGivenSeconds()
+    public void DoorTurnsOverTheGivenSecondsAndTogglesOnAimUnlessLocked()
     {
         Door door = null;
-        Engine.Build(() => door = Make<BoxCollider>("Door").gameObject.AddComponent<Door>());
+        Engine.Build(() =>
+        {
+            Rig.Build();
+            door = new GameObject("Door", typeof(BoxCollider)).AddComponent<Door>();
+            door.transform.position = new Vector3(0, 1.7f, 5);
+        });
         Engine.Step();
         float Angle() => Quaternion.Angle(Quaternion.identity, door.transform.localRotation);
         door.OpenDoor(1);
@@ -51,6 +56,22 @@ public class GameClassTests : GameTest
         Assert.False(door.isOpen);
         Engine.Run(2, 0.25f);
         Assert.Equal(0, Angle(), 1);
+        Press();
+        Assert.False(door.isOpen);
+        door.transform.position = new Vector3(0, 1.7f, 2);
+        Press();
+        Assert.Equal((true, 90f), (door.isOpen, Mathf.Round(Angle())));
+        door.locked = true;
+        Press();
+        Assert.True(door.isOpen);
+    }
+
+    private static void Press()
+    {
+        Input.SetButton("Special1", true);
+        Engine.Step();
+        Input.SetButton("Special1", false);
+        Engine.Run(60);
     }
 
     [Fact]
