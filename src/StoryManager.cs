@@ -189,6 +189,8 @@ public class StoryManager : MonoBehaviour
         {
         currentStory.unityEvent?.Invoke();
             AudioManager.Instance.StopSound(currentStory.nameLocalizationKey, this);
+            // Left behind, so EndText or the next dialogue does not fire its event again.
+            currentStory = null;
         }
         else
         {
@@ -259,6 +261,7 @@ public class StoryManager : MonoBehaviour
         {
             AudioManager.Instance.StopSound(dialogueSound, this);
         }
+        currentStory = null;
 
         StopAllCoroutines();
 
