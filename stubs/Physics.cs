@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics: box colliders as world AABBs, rays and overlaps against them, rigidbodies
 // moved by their velocity each step (no gravity, no collision response), and contact messages for
-// overlapping pairs where one side has a Rigidbody.
+// overlapping pairs where one side has a Rigidbody (a non-kinematic one for collisions).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -136,7 +136,7 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     Rigidbody ra = a.body, rb = b.body;
-                    if ((ra != null || rb != null) && ra != rb && !ignored.Contains((a, b)) && a.bounds.Intersects(b.bounds))
+                    if ((a.isTrigger || b.isTrigger ? ra != null || rb != null : ra?.isKinematic == false || rb?.isKinematic == false) && ra != rb && !ignored.Contains((a, b)) && a.bounds.Intersects(b.bounds))
                         now.Add(contacts.Contains((b, a)) ? (b, a) : (a, b));
                 }
             foreach (var pair in now) Send(pair, contacts.Contains(pair) ? "Stay" : "Enter");

@@ -182,7 +182,7 @@ public class InteractionTests : GameTest
             plate.position = new Vector3(5, 0.2f, 5);
             door = Make<Door>("MicrowaveDoor");
             door.isOpen = true;
-            cake = Thrown("Cake", new Vector3(6, 0.5f, 4.7f), Vector3.left * 5);
+            cake = Thrown("Cake", new Vector3(7, 0.5f, 4.7f), Vector3.left * 5);
             rock = Thrown("Rock", new Vector3(6, 0.5f, 5.3f), Vector3.left * 5);
             soup = Thrown("Soup", new Vector3(7, 0.5f, 5), Vector3.zero);
             Engine.Set(oven, "cookableItems", new System.Collections.Generic.List<Item> { cake, soup });
@@ -195,15 +195,18 @@ public class InteractionTests : GameTest
         var light = oven.GetComponent<Light>();
         Assert.False(light.enabled);
         Engine.Run(5);
+        Assert.True(!rock.rb.isKinematic && door.isOpen && !light.enabled); // not listed: ignored
+        soup.rb.velocity = Vector3.left * 5;
+        Engine.Run(10);
         Assert.Equal(new Vector3(5, 0.2f, 5), cake.transform.position);
-        Assert.True(cake.rb.isKinematic && !rock.rb.isKinematic && light.enabled && !door.isOpen && door.locked);
+        Assert.True(cake.rb.isKinematic && light.enabled && !door.isOpen && door.locked);
         AudioSource hum = Played("Microwave");
         Assert.True(hum.loop && hum.isPlaying && hum.spatialBlend == 1);
         Engine.Run(25);
         Assert.True(!cake.rb.isKinematic && !light.enabled && door.isOpen && !door.locked && !hum);
-        Assert.Equal(0, allCooked);
+        Assert.True(allCooked == 0 && !soup.rb.isKinematic); // it went through while the door was shut
 
-        soup.rb.velocity = Vector3.left * 5;
+        soup.rb.velocity = Vector3.right * 5;
         Engine.Run(60);
         Assert.True(door.isOpen && !door.locked && !soup.rb.isKinematic);
         Assert.Equal(1, allCooked);
