@@ -20,7 +20,6 @@ namespace UnityEngine.Localization
     public class Locale
     {
         public LocaleIdentifier Identifier { get; internal set; }
-        public string LocaleName => Identifier.Code;
     }
 
     public class LocalizedString

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -63,22 +62,12 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)System.Math.Sqrt(x * x + y * y);
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
         public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
         public override int GetHashCode() => System.HashCode.Combine(x, y);
@@ -124,7 +113,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(pitch), Wrap(yaw), Wrap(roll));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(double radians)
@@ -264,40 +252,21 @@ namespace UnityEngine
         public const float PI = (float)System.Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Epsilon = float.Epsilon;
         public const float Infinity = float.PositiveInfinity;
 
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float MoveTowards(float current, float target, float maxDelta) =>
-            Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 
         public static float Sin(float f) => (float)System.Math.Sin(f);
-        public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Tan(float f) => (float)System.Math.Tan(f);
-        public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
-        public static float Asin(float f) => (float)System.Math.Asin(f);
         public static float Acos(float f) => (float)System.Math.Acos(f);
         public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
-        public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
         public static float Abs(float f) => System.Math.Abs(f);
-        public static int Abs(int i) => System.Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Floor(float f) => (float)System.Math.Floor(f);
         public static float Round(float f) => (float)System.Math.Round(f);
-        public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        public static int RoundToInt(float f) => (int)System.Math.Round(f);
-        public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
         public static float DeltaAngle(float current, float target)
         {
@@ -310,8 +279,6 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
-        public static void InitState(int seed) { rng = new System.Random(seed); }
-        public static float value => (float)rng.NextDouble();
         public static int Range(int min, int max) =>
             min < max ? rng.Next(min, max) : min == max ? min : rng.Next(max + 1, min + 1);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
@@ -335,14 +302,8 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color red => new Color(1f, 0f, 0f);
-        public static Color green => new Color(0f, 1f, 0f);
-        public static Color blue => new Color(0f, 0f, 1f);
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     public struct Rect
@@ -353,12 +314,6 @@ namespace UnityEngine
         public float height { get; set; }
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-        public float xMin => Mathf.Min(x, x + width);
-        public float yMin => Mathf.Min(y, y + height);
-        public float xMax => Mathf.Max(x, x + width);
-        public float yMax => Mathf.Max(y, y + height);
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
     }
 
     public struct Bounds
@@ -411,16 +366,7 @@ namespace UnityEngine
 
         public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
 
-        public void Encapsulate(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            lo = new Vector3(Mathf.Min(lo.x, p.x), Mathf.Min(lo.y, p.y), Mathf.Min(lo.z, p.z));
-            hi = new Vector3(Mathf.Max(hi.x, p.x), Mathf.Max(hi.y, p.y), Mathf.Max(hi.z, p.z));
-            extents = (hi - lo) * 0.5f;
-            center = lo + extents;
-        }
 
-        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
     public struct Plane
@@ -428,10 +374,8 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
 
         public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
-        public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
     }
 
     public struct Ray
@@ -442,7 +386,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 
         public Vector3 GetPoint(float distance) => origin + dir * distance;
-        public override string ToString() => $"Origin: {origin}, Dir: {dir}";
     }
 
     public struct LayerMask
@@ -455,6 +398,5 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height;
-        public override string ToString() => $"{width} x {height}";
     }
 }
