@@ -2,7 +2,8 @@
 // main menu and runs frames from standard input. Each line is an optional frame count (1 if left
 // out), then the names held during those frames: input buttons or axes, or click:Name to click the
 // UI Button on the object so named. After the frames, one frame runs with nothing held, and the
-// on-screen texts that changed are printed. It ends at the end of input or on Application.Quit.
+// on-screen texts that changed are printed, a text gone from view as cleared. It ends at the end of
+// input or on Application.Quit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,17 +60,19 @@ public static class Program
 
     private static void PrintChangedTexts()
     {
-        foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+        foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Union(shown.Keys).ToList())
         {
             Canvas canvas = null;
-            for (Transform t = text.transform; t != null && canvas == null; t = t.parent) canvas = t.GetComponent<Canvas>();
-            bool visible = text.enabled && canvas != null && canvas.enabled;
+            if (text != null && text.gameObject.activeInHierarchy)
+                for (Transform t = text.transform; t != null && canvas == null; t = t.parent) canvas = t.GetComponent<Canvas>();
+            bool visible = canvas != null && text.enabled && canvas.enabled;
             string value = visible ? text.text : "";
             if (shown.TryGetValue(text, out string last) ? last != value : value != "")
             {
                 Console.WriteLine("[" + text.gameObject.name + "] " + value);
             }
-            shown[text] = value;
+            if (text == null) shown.Remove(text);
+            else shown[text] = value;
         }
     }
 

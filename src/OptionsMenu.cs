@@ -116,6 +116,7 @@ public class OptionsMenu : MonoBehaviour
                 qualityDropdown.value = value; 
             }
             PlayerPrefs.SetInt("Quality", value);
+            QualitySettings.SetQualityLevel(value);
         }
     }
     public int currentResolutionIndex
@@ -129,6 +130,7 @@ public class OptionsMenu : MonoBehaviour
                 resolutionDropdown.value = value; 
             }
             PlayerPrefs.SetInt("Resolution", value);
+            Screen.SetResolution(resolutions[value].width, resolutions[value].height, Screen.fullScreen);
         }
     }
     public int fpsLimit
@@ -215,8 +217,7 @@ public class OptionsMenu : MonoBehaviour
         // The fallback reads the getter itself, so a missing key yields 0.
         currentResolutionIndex = PlayerPrefs.GetInt("Resolution", this.currentResolutionIndex);
 
-        // Master volume and sensitivity are not reapplied here; they only update when their
-        // sliders change.
+        masterVolume = PlayerPrefs.GetFloat("Master");
         musicVolume = PlayerPrefs.GetFloat("Music");
         soundVolume = PlayerPrefs.GetFloat("Sound");
 
@@ -225,6 +226,7 @@ public class OptionsMenu : MonoBehaviour
         // Reads with no default, so a missing VSync key gives off here, while the vSync getter
         // defaults it to on.
         vSync = PlayerPrefs.GetInt("VSync") == 0 ? false : true;
+        sensitivity = PlayerPrefs.GetFloat("Sensitivity");
     }
 
     private void SetValuesInUI()
@@ -251,8 +253,7 @@ public class OptionsMenu : MonoBehaviour
             resolutionDropdown.ClearOptions();
             List<string> resolutionDropdownOptions = new List<string>();
 
-            // Options follow the fixed resolutions array; index 0 is 1920 x 1080. Choosing one
-            // only saves the index and does not change the screen size.
+            // Options follow the fixed resolutions array; index 0 is 1920 x 1080.
             for (int i = 0; i < resolutions.Length; i++)
             {
                 string resolutionOption = resolutions[i].width.ToString() + " x " + resolutions[i].height.ToString();
@@ -345,7 +346,6 @@ public class OptionsMenu : MonoBehaviour
         masterVolume = 0;
         musicVolume = 0;
         soundVolume = 0;
-        // Quality 3 is only stored as an index and is never passed to QualitySettings here.
         currentQualityIndex = 3;
         currentResolutionIndex = 0;
         fullscreen = true;

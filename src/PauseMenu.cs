@@ -116,7 +116,7 @@ public class PauseMenu : MonoBehaviour
     public void MainMenu()
     {
         ButtonSound();
-        // Loads the menu with timeScale still 0, since Unpause is not called first.
+        Time.timeScale = 1;
         SceneManager.LoadScene("MainMenu");
     }
 

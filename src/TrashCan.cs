@@ -1,6 +1,6 @@
 /*
- * Destroys listed items that touch the bin, playing a sound, and fires onAllDisposed when the list
- * is empty; that check runs on every collision, so later hits fire it again.
+ * Destroys listed items that touch the bin, playing a sound, and fires onAllDisposed once, when the
+ * last listed item is disposed.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,11 +19,11 @@ public class TrashCan : MonoBehaviour
             Destroy(item.gameObject);
 
             AudioManager.Instance.PlaySound("Trash");
-        }
 
-        if (disposableItems.Count == 0)
-        {
-            onAllDisposed?.Invoke();
+            if (disposableItems.Count == 0)
+            {
+                onAllDisposed?.Invoke();
+            }
         }
     }
 }

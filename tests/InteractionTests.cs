@@ -230,6 +230,14 @@ public class InteractionTests : GameTest
         can.rb.velocity = Vector3.left * 5;
         Engine.Run(20);
         Assert.True(!can && emptied == 1);
+        var rock = Thrown("Rock", Vector3.zero, Vector3.zero);
+        for (int i = 0; i < 2; i++)
+        {
+            rock.transform.position = new Vector3(7, 0.5f, 5);
+            rock.GetComponent<Rigidbody>().velocity = Vector3.left * 5;
+            Engine.Run(20);
+        }
+        Assert.True(rock && emptied == 1);
     }
 
     [Fact]

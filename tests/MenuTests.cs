@@ -127,10 +127,12 @@ public class MenuTests : GameTest
         Assert.True(Paused());
         h.pause.Continue();
         Assert.True(Running() && Played("Button"));
+        Press("Pause");
         Engine.RegisterScene("MainMenu", () => new GameObject("Menu"));
         h.pause.MainMenu();
         Engine.Step();
         Assert.Contains(Object.FindObjectsOfType<GameObject>(), g => g.name == "Menu");
+        Assert.Equal(1, Time.timeScale);
         h.pause.QuitGame();
         Assert.True(Engine.QuitRequested);
     }
