@@ -27,6 +27,7 @@ public class Animate : MonoBehaviour
     public bool activate;
 
     private bool stopUpdate;
+    private bool keyReached;
     private AnimationTransform newKey;
 
     /// <summary>
@@ -56,10 +57,11 @@ public class Animate : MonoBehaviour
     {
         if (activate && !stopUpdate && animationsComplete <= 0)
         {
-            // The key's events are invoked every frame while its wait counts down, not just once.
+            // The key's events are invoked once, when it is reached, before its wait counts down.
             if (newKey != null)
             {
-                newKey.events?.Invoke();
+                if (!keyReached) newKey.events?.Invoke();
+                keyReached = true;
                 if (newKey.waitTime > 0)
                 {
                     // This writes into the shared serialized key, so the wait is consumed and
@@ -80,6 +82,7 @@ public class Animate : MonoBehaviour
             }
 
             newKey = keyQueue.Dequeue();
+            keyReached = false;
             // A key with none of the three flags starts no coroutine, so the next key follows on
             // the next frame after its wait.
             if (newKey.changePosition)

@@ -41,8 +41,7 @@ public class Cinematic : MonoBehaviour
 
     public void NextFrame()
     {
-        // Ending clears active, so if activate is still true Update calls NextFrame again each
-        // frame, which keeps ending on the empty queue.
+        // Ending clears active and activate, so Update does not start it again.
         if (frameQueue.Count == 0)
         {
             EndCinematic();
@@ -63,7 +62,7 @@ public class Cinematic : MonoBehaviour
 
     public void EndCinematic()
     {
-        active = false;
+        active = activate = false;
         currentFrame = null;
 
         StopAllCoroutines();

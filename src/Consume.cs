@@ -71,9 +71,10 @@ public class Consume : MonoBehaviour
         {
             if (time < consumeTimer)
             {
-                // Resuming a paused sound keeps its place across interrupted holds.
-                if (consumeSound.isPlaying) consumeSound.UnPause();
-                else Audio.PlaySource(consumeSound);
+                // Resuming a paused sound keeps its place across interrupted holds; one never
+                // started, or played to its end, is started.
+                consumeSound.UnPause();
+                if (!consumeSound.isPlaying) Audio.PlaySource(consumeSound);
 
                 time += Time.deltaTime;
                 canvas.enabled = true;

@@ -60,6 +60,10 @@ public class SetActive : MonoBehaviour
             {
                 Automatic(activate);
             }
+            else if (activate.objectType == ObjectType.TriggerEnter && activate.activated)
+            {
+                TriggerEnter(activate);
+            }
         }
     }
 
@@ -113,7 +117,8 @@ public class SetActive : MonoBehaviour
 
     private void TriggerEnter(Activate activate)
     {
-        activate.activated = true;
+        // activated keeps Update calling this until the timer has run out and obj has run once.
+        activate.activated = activate.timer > 0;
         DoAll(activate);
     }
 

@@ -26,6 +26,7 @@ namespace UnityEngine
 
         public float volume { get => level; set => level = Mathf.Clamp01(value); }
         public bool isPlaying => playing && !paused && clip != null && (loop || Time.unscaledTime - start < clip.length);
+        public float time => isPlaying ? Time.unscaledTime - start : 0;
 
         public void Play() => PlayDelayed(0);
         public void PlayDelayed(float delay)

@@ -127,7 +127,8 @@ public class EffectTests : GameTest
         Transform t = animate.transform;
         Assert.Equal(1, t.position.x, 1);
         Engine.Run(30);
-        Assert.True(t.position == a.position && t.rotation == a.rotation && fired > 0 && t.localScale == Vector3.one);
+        Assert.True(t.position == a.position && t.rotation == a.rotation && t.localScale == Vector3.one);
+        Assert.Equal(1, fired);
         Engine.Run(15);
         Assert.Equal(Vector3.one, t.localScale);
         Engine.Run(60);

@@ -69,15 +69,15 @@ public class InteractionTests : GameTest
     [Fact]
     public void ActivatorsFireByTypeAfterTheirTimers()
     {
-        int trig = 0, enter = 0, repeat = 0, reach = 0, auto = 0;
+        int trig = 0, enter = 0, repeat = 0, reach = 0, auto = 0, late = 0, reenter = 0;
         Activate Entry(ObjectType type, Action action, float timer = 0.1f) => new Activate { objectType = type, obj = On(action), timer = timer };
         Player p = Scene(() =>
         {
             var zone = Box<SetActive>("Zone", new Vector3(0, 1, 10), 2);
             zone.GetComponent<Collider>().isTrigger = true;
-            Engine.Set(zone, "activates", new[] { Entry(ObjectType.Trigger, () => trig++), Entry(ObjectType.TriggerEnter, () => enter++, 0) });
+            Engine.Set(zone, "activates", new[] { Entry(ObjectType.Trigger, () => trig++), Entry(ObjectType.TriggerEnter, () => enter++, 0), Entry(ObjectType.TriggerEnter, () => late++, 0.5f) });
             var again = Engine.Set(zone.gameObject.AddComponent<SetActive>(), "multipleUse", true);
-            Engine.Set(again, "activates", new[] { Entry(ObjectType.Trigger, () => repeat++, 0) });
+            Engine.Set(again, "activates", new[] { Entry(ObjectType.Trigger, () => repeat++, 0), Entry(ObjectType.TriggerEnter, () => reenter++, 0) });
             Engine.Set(Box<SetActive>("Switch", new Vector3(0, 1.7f, 2)), "activates", new[] { Entry(ObjectType.Reachable, () => reach++) });
             Engine.Set(Make<SetActive>("Auto"), "activates", new[] { Entry(ObjectType.Automatic, () => auto++) });
         });
@@ -91,11 +91,15 @@ public class InteractionTests : GameTest
 
         p.transform.position = new Vector3(0, 1, 10);
         Engine.Step();
-        Assert.Equal((0, 1, 1), (trig, enter, repeat));
+        Assert.Equal((0, 1, 1, 1), (trig, enter, repeat, reenter));
         Engine.Run(10);
         p.transform.position = Vector3.up;
         Engine.Run(10);
-        Assert.Equal((1, 1, 1, 1, 21), (trig, enter, reach, auto, repeat));
+        Assert.Equal((1, 1, 1, 1, 21, 0), (trig, enter, reach, auto, repeat, late));
+        Engine.Run(10);
+        p.transform.position = new Vector3(0, 1, 10);
+        Engine.Run(10);
+        Assert.Equal((1, 1, 1, 2), (trig, enter, late, reenter));
     }
 
     [Fact]
@@ -164,6 +168,7 @@ public class InteractionTests : GameTest
         Input.SetButton("Fire1", true);
         Engine.Run(12);
         Assert.False(food.consumed);
+        Assert.InRange(crunch.time, 0.4f, 0.5f);
         Engine.Run(10);
         Assert.True(food.consumed && eaten == 1 && !canvas.enabled && !crunch.isPlaying);
     }

@@ -118,9 +118,9 @@ public class StoryTests : GameTest
     public void CinematicEasesTheCameraThroughItsFramesThenRestores()
     {
         Player p = null;
-        Cinematic cinematic = null;
+        Cinematic cinematic = null, next = null;
         Transform a = null, b = null;
-        int ended = 0;
+        int ended = 0, nextEnded = 0;
         Engine.Build(() =>
         {
             p = Rig.Build();
@@ -133,6 +133,9 @@ public class StoryTests : GameTest
             Engine.Set(cinematic, "frames", new[] {
                 new Cinematic.Frame { cameraTransform = a, sharpness = 5, pause = 0.2f, onFrameEnded = end },
                 new Cinematic.Frame { cameraTransform = b, sharpness = 5, onFrameEnded = end, continueFrame = false } });
+            var nextEnd = new UnityEvent();
+            nextEnd.AddListener(() => nextEnded++);
+            Engine.Set(next = Make<Cinematic>(), "frames", new[] { new Cinematic.Frame { cameraTransform = a, sharpness = 5, onFrameEnded = nextEnd } });
         });
         Engine.Step();
         Transform camera = p.playerCamera.transform;
@@ -148,8 +151,13 @@ public class StoryTests : GameTest
         Engine.Run(100);
         Assert.True(camera.position == b.position && Quaternion.Angle(camera.rotation, b.rotation) < 0.01f && ended == 2);
         Assert.True(Cinematic.IsCinematicActive());
-        cinematic.activate = false;
         cinematic.NextFrame();
         Assert.True(!Cinematic.IsCinematicActive() && p.playerCanvas.activeSelf && !body.isKinematic && camera.localPosition == Vector3.zero);
+
+        next.activate = true;
+        Engine.Run(5);
+        Assert.True(Cinematic.IsCinematicActive() && !p.playerCanvas.activeSelf && body.isKinematic);
+        Engine.Run(100);
+        Assert.True(nextEnded == 1 && !Cinematic.IsCinematicActive() && p.playerCanvas.activeSelf && !body.isKinematic);
     }
 }
