@@ -89,7 +89,7 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Matches on component only, so the name is ignored and just the first looped sound of that
+    /// Matches on name and owning component, so just the first looped sound of that name and
     /// owner is stopped.
     /// </summary>
     public void StopSound(string soundName, Component component)
@@ -97,7 +97,7 @@ public class AudioManager : MonoBehaviour
         for (int i = 0; i < savedSources.Count; i++)
         {
             var savedSource = savedSources[i];
-            if (component == savedSource.component)
+            if (component == savedSource.component && savedSource.name == soundName)
             {
                 savedSource.source.Stop();
                 // Removing inside the loop is tolerated only because the method returns right

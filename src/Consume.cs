@@ -33,14 +33,14 @@ public class Consume : MonoBehaviour
     {
         if (collider == null) collider = GetComponent<Collider>();
 
-        // The slider is only searched for when the canvas was also unassigned.
+        // Canvas and slider are each searched for when unassigned.
         if (canvas == null)
         {
             canvas = GetComponentInChildren<Canvas>();
-            if (slider == null)
-            {
-                slider = GetComponentInChildren<Slider>();
-            } 
+        }
+        if (slider == null)
+        {
+            slider = GetComponentInChildren<Slider>();
         }
         
         consumeText = string.Empty;

@@ -32,46 +32,45 @@ public class LookAtPlayer : MonoBehaviour
             return;
         }
 
-        Quaternion lookRotation = Quaternion.LookRotation(Player.Controller.playerCamera.transform.position - transform.position);
+        Vector3 lookRotation = Quaternion.LookRotation(Player.Controller.playerCamera.transform.position - transform.position).eulerAngles;
 
-        // These are raw quaternion components (range -1..1), not degrees, so any clamp of 1 or
-        // more has no effect.
+        // Each axis is a signed angle in degrees, so a clamp limits it to ±clamp.
         if (!x)
         {
-            lookRotation.x = transform.rotation.x;
+            lookRotation.x = transform.eulerAngles.x;
         }
         else
         {
             if (xClamp != 180)
             {
-                lookRotation.x = Mathf.Clamp(lookRotation.x, -xClamp, xClamp);
+                lookRotation.x = Mathf.Clamp(Mathf.DeltaAngle(0, lookRotation.x), -xClamp, xClamp);
             }
         }
         if (!y)
         {
-            lookRotation.y = transform.rotation.y;
+            lookRotation.y = transform.eulerAngles.y;
         }
         else
         {
             if (yClamp != 180)
             {
-                lookRotation.y = Mathf.Clamp(lookRotation.y, -yClamp, yClamp);
+                lookRotation.y = Mathf.Clamp(Mathf.DeltaAngle(0, lookRotation.y), -yClamp, yClamp);
             }
         }
         if (!z)
         {
-            lookRotation.z = transform.rotation.z;
+            lookRotation.z = transform.eulerAngles.z;
         }
         else
         {
             if (zClamp != 180)
             {
-                lookRotation.z = Mathf.Clamp(lookRotation.z, -zClamp, zClamp);
+                lookRotation.z = Mathf.Clamp(Mathf.DeltaAngle(0, lookRotation.z), -zClamp, zClamp);
             }
         }
 
         // speed * deltaTime is the blend fraction; at 5 and 60 fps the object closes about 8% of
         // the remaining gap per frame.
-        transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, speed * Time.deltaTime);
+        transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(lookRotation), speed * Time.deltaTime);
     }
 }

@@ -80,14 +80,17 @@ public class MainMenuLogic : MonoBehaviour
         continueButton?.onClick.AddListener(ContinueButton);
         newGameButton?.onClick.AddListener(NewGameButton);
 
-        // The options button is wired only when its canvas exists, since OptionsButton enables it
-        // unguarded.
+        // The options and about buttons are wired only when their canvas exists, since
+        // OptionsButton and AboutButton enable it unguarded.
         if (options != null)
         {
             optionsButton?.onClick.AddListener(OptionsButton);
         }
 
-        aboutButton?.onClick.AddListener(AboutButton);
+        if (about != null)
+        {
+            aboutButton?.onClick.AddListener(AboutButton);
+        }
 
         quitButton?.onClick.AddListener(QuitGame);
 
@@ -141,7 +144,6 @@ public class MainMenuLogic : MonoBehaviour
 
         main.enabled = false;
 
-        // Unlike options, the about canvas is not null-checked here.
         about.enabled = true;
 
         returnButton?.gameObject.SetActive(true);

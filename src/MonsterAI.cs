@@ -94,9 +94,8 @@ public class MonsterAI : MonoBehaviour
 
         Move();
 
-        // Move always sets currentTransform first, so it is not null here unless NearestTransform
-        // found nothing.
-        if (currentTransform.lookAtPlayer)
+        // Move sets currentTransform first; it stays null only while every spot is in view.
+        if (currentTransform != null && currentTransform.lookAtPlayer)
         {
             Vector3 lookDirection = Player.Controller.transform.position - monster.position;
             lookDirection.y = 0;
@@ -128,8 +127,7 @@ public class MonsterAI : MonoBehaviour
         {
             touchToleranceTimer -= Time.deltaTime;
 
-            // Attack can run again on later stay frames, but the Update early-return does not
-            // block collision callbacks.
+            // Attack runs once; later stay frames find it already attacking.
             if (touchToleranceTimer <= 0)
             {
                 Attack();
@@ -193,6 +191,7 @@ public class MonsterAI : MonoBehaviour
 
     private void Attack()
     {
+        if (attacking) return;
         attacking = true;
 
         StartCoroutine(AttackAnimation());
@@ -272,11 +271,14 @@ public class MonsterAI : MonoBehaviour
 
             // Skips spots whose collider lies in the camera view so the jump is never seen; every
             // spot needs a Collider.
-            while (PlayerRaycast.Instance.DetectWithCameraFrustum(target.transform.GetComponent<Collider>(), 1000))
+            while (target != null && PlayerRaycast.Instance.DetectWithCameraFrustum(target.transform.GetComponent<Collider>(), 1000))
             {
                 exceptions.Add(target.transform);
                 target = NearestTransform(exceptions);
             }
+
+            // With every spot in view the monster stays where it is.
+            if (target == null) return;
 
             currentTransform = target;
 

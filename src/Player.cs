@@ -327,7 +327,6 @@ public class Player : MonoBehaviour
                 //Trigger FOV effect when sprinting
                 isZoomed = false;
                 // Sprinting cancels zoom and moves the FOV toward sprintFOV.
-                playerCamera.fieldOfView = Mathf.Lerp(playerCamera.fieldOfView, sprintFOV, sprintFOVStepTime * Time.deltaTime);
                 // Lerps the camera FOV to make camera movement much more natural
                 playerCamera.fieldOfView = Mathf.Lerp(playerCamera.fieldOfView, sprintFOV, sprintFOVStepTime * Time.deltaTime);
 
@@ -424,7 +423,7 @@ public class Player : MonoBehaviour
         {
             // Calculate how fast we should be moving
             Vector3 targetVelocity = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
-            if (targetVelocity.x != 0 || targetVelocity.z != 0 && isGrounded)
+            if ((targetVelocity.x != 0 || targetVelocity.z != 0) && isGrounded)
             {
                 isWalking = true;
             }
@@ -673,8 +672,10 @@ public class Player : MonoBehaviour
             euler = targetRotation.eulerAngles;
 
             Vector3 direct = new Vector3(euler.x, point.rotation.eulerAngles.y, point.rotation.eulerAngles.z);
-            Vector3 parent = new Vector3(transform.rotation.eulerAngles.x, euler.y, transform.rotation.eulerAngles.x);
+            Vector3 parent = new Vector3(transform.rotation.eulerAngles.x, euler.y, transform.rotation.eulerAngles.z);
             point.rotation = Quaternion.Slerp(point.rotation, Quaternion.Euler(direct), speed * Time.deltaTime);
+            // Kept in pitch so Update goes on from the turned camera once it moves again.
+            pitch = Mathf.DeltaAngle(0, point.localEulerAngles.x);
             transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(parent), speed * Time.deltaTime);
             yield return null;
         }

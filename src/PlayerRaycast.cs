@@ -137,6 +137,12 @@ public class PlayerRaycast : MonoBehaviour
             return false;
         }
 
+        if (camera == null)
+        {
+            Debug.LogWarning("There is no main camera in the Scene.");
+            return false;
+        }
+
         // Tests the collider's bounds against the camera frustum planes, which ignores anything
         // standing in between. Distance is measured to the collider's transform position, not to
         // its bounds.
@@ -189,7 +195,7 @@ public class PlayerRaycast : MonoBehaviour
             return null;
         }
 
-        RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), distance, layers);
+        RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), distance, layers, queryTriggerInteraction);
         Array.Sort(hits, (RaycastHit a, RaycastHit b) => { return a.distance.CompareTo(b.distance); });
         for (int i = 0; i < hits.Length; i++)
         {

@@ -188,7 +188,7 @@ public class StoryManager : MonoBehaviour
         if (currentStory != null)
         {
         currentStory.unityEvent?.Invoke();
-            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey, this);
+            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
             // Left behind, so EndText or the next dialogue does not fire its event again.
             currentStory = null;
         }
@@ -255,7 +255,7 @@ public class StoryManager : MonoBehaviour
         if (currentStory != null)
         {
             currentStory.unityEvent?.Invoke();
-            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey, this);
+            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
         }
         else
         {
@@ -336,7 +336,7 @@ public class StoryManager : MonoBehaviour
             targetRotationInEuler = targetRotation.eulerAngles;
 
             Vector3 newPointRotation = new Vector3(targetRotationInEuler.x, point.rotation.eulerAngles.y, point.rotation.eulerAngles.z);
-            Vector3 newPlayerRotation = new Vector3(player.rotation.eulerAngles.x, targetRotationInEuler.y, player.rotation.eulerAngles.x);
+            Vector3 newPlayerRotation = new Vector3(player.rotation.eulerAngles.x, targetRotationInEuler.y, player.rotation.eulerAngles.z);
 
             point.rotation = Quaternion.Slerp(point.rotation, Quaternion.Euler(newPointRotation), speed * Time.deltaTime);
 

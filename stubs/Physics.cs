@@ -95,8 +95,9 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal).ToArray();
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Cast(ray, maxDistance, layerMask, queryTriggerInteraction).ToArray();
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) =>
             Colliders(layerMask, QueryTriggerInteraction.UseGlobal).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();

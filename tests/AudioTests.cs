@@ -20,7 +20,7 @@ public class AudioTests : GameTest
     public void SoundsPlayOnChildSourcesAndFade()
     {
         AudioManager manager = null;
-        Engine.Build(() => (manager = Make<AudioManager>()).sounds = new[] { MakeSound("Hit"), MakeSound("Hit"), MakeSound("Hum") });
+        Engine.Build(() => (manager = Make<AudioManager>()).sounds = new[] { MakeSound("Hit"), MakeSound("Hit"), MakeSound("Hum"), MakeSound("Buzz") });
         Engine.Step();
         manager.PlaySound("Hit");
         var sources = Object.FindObjectsOfType<AudioSource>();
@@ -30,10 +30,13 @@ public class AudioTests : GameTest
         Assert.Equal(0, manager.transform.childCount);
 
         manager.PlaySoundLooped("Hum", manager);
-        manager.PlaySoundLooped("Hum", manager);
+        manager.PlaySoundLooped("Buzz", manager);
         Engine.Run(20);
-        var looped = Object.FindObjectsOfType<AudioSource>().Single();
+        var looped = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip.name == "Hum");
         Assert.True(looped.isPlaying);
+        manager.StopSound("Buzz", manager);
+        Engine.Step();
+        Assert.True(looped.isPlaying && manager.transform.childCount == 1);
         manager.StopSound("Hum", manager);
         Engine.Step();
         Assert.Equal(0, manager.transform.childCount);

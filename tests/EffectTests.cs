@@ -82,6 +82,16 @@ public class EffectTests : GameTest
         Assert.True(loaded && PlayerPrefs.GetInt("Respawned", 1) == 0);
     }
 
+    [Fact]
+    public void MonsterStaysPutWhileEverySpotIsInView()
+    {
+        MonsterAI ai = null;
+        Engine.Build(() => ai = Haunt(new Vector3(0, 1.5f, 3)).Item2);
+        Engine.Run(3);
+        Assert.Equal(Vector3.zero, ai.transform.position);
+        Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -95,7 +105,7 @@ public class EffectTests : GameTest
             Engine.Set(ai, "minDistanceFromPlayer", 0.5f);
             Engine.Set(ai, "touchToleranceTime", 0.2f);
             if (thrown) (item = At<Item>("Cup", new Vector3(0, 1.5f, -7))).holdingItem = true;
-            item?.gameObject.AddComponent<Rigidbody>();
+            (item ?? (Component)ai).gameObject.AddComponent<Rigidbody>(); // the monster's own body keeps touching the held player
         });
         Engine.Step();
         if (thrown) (item.holdingItem, item.rb.velocity) = (false, new Vector3(0, 0, 10));
@@ -182,15 +192,17 @@ public class EffectTests : GameTest
     public void LookAtPlayerTurnsToTheCameraWithAxisLocksUntilDisabled()
     {
         Player player = null;
-        LookAtPlayer free = null, locked = null;
+        LookAtPlayer free = null, locked = null, clamped = null;
         Engine.Build(() =>
         {
             player = Rig.Build();
-            free = At<LookAtPlayer>("Free", new Vector3(4, 1.7f, 4));
+            free = Engine.Set(At<LookAtPlayer>("Free", new Vector3(4, 1.7f, 4)), "yClamp", 180f);
+            clamped = At<LookAtPlayer>("Clamped", new Vector3(4, 1.7f, 4));
             locked = Engine.Set(At<LookAtPlayer>("Locked", new Vector3(-4, 1.7f, 4)), "y", false);
         });
         Engine.Run(100);
         Assert.True(Vector3.Dot(free.transform.forward, new Vector3(-1, 0, -1).normalized) > 0.999f);
+        Assert.True(Vector3.Dot(clamped.transform.forward, Quaternion.Euler(0, -120, 0) * Vector3.forward) > 0.999f);
         Assert.Equal(Quaternion.identity, locked.transform.rotation);
         free.disable = true;
         Quaternion before = free.transform.rotation;

@@ -148,7 +148,8 @@ public class InteractionTests : GameTest
         Scene(() =>
         {
             food = Box<Consume>("Food", new Vector3(0, 1.7f, 2));
-            Make<Slider>("Bar", Make<Canvas>("Canvas", food.transform).transform);
+            Engine.Set(food, "canvas", Make<Canvas>("Canvas", food.transform)); // the slider is left to be found
+            Make<Slider>("Bar", food.GetComponentInChildren<Canvas>().transform);
             crunch = food.gameObject.AddComponent<AudioSource>();
             crunch.clip = AudioClip.Create("Crunch", 44100, 1, 44100, false);
             Engine.Set(food, "consumeSound", crunch);

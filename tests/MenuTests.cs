@@ -38,6 +38,7 @@ public class MenuTests : GameTest
         MainMenuLogic menu = null;
         GameObject stale = null;
         int houses = 0;
+        bool about = true;
         Engine.RegisterScene("House", () => houses++);
         Engine.RegisterScene("Menu", () =>
         {
@@ -47,7 +48,7 @@ public class MenuTests : GameTest
             menu.sceneName = "House";
             menu.mainMenu = Make<Canvas>("Main").gameObject;
             menu.optionsMenu = Make<Canvas>("Options").gameObject;
-            menu.aboutMenu = Make<Canvas>("About").gameObject;
+            menu.aboutMenu = about ? Make<Canvas>("About").gameObject : null;
             menu.loadingMenu = Make<Canvas>("Loading").gameObject;
             Button B(string name) => Make<Button>(name, menu.mainMenu.transform);
             (menu.continueButton, menu.newGameButton, menu.optionsButton) = (B("Continue"), B("NewGame"), B("Options"));
@@ -82,6 +83,11 @@ public class MenuTests : GameTest
         menu.continueButton.onClick.Invoke();
         Engine.Step();
         Assert.Equal(2, houses);
+        about = false;
+        SceneManager.LoadScene("Menu");
+        Engine.Run(2);
+        menu.aboutButton.onClick.Invoke();
+        Assert.True(On(menu.mainMenu));
         menu.quitButton.onClick.Invoke();
         Assert.True(Engine.QuitRequested);
     }

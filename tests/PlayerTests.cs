@@ -180,6 +180,9 @@ public class PlayerTests : GameTest
         Engine.Run(300);
         Assert.True(Vector3.Dot(camera.forward, (target.position - camera.position).normalized) > 0.999f);
         Assert.True(body.isKinematic);
+        Player.StopMovement(false, p);
+        Engine.Step();
+        Assert.True(Vector3.Dot(camera.forward, (target.position - camera.position).normalized) > 0.999f);
     }
 
     [Fact]
@@ -204,6 +207,8 @@ public class PlayerTests : GameTest
         Assert.Equal(target, aim.GetColliderRaycastIgnored());
         aim.IgnoreDetection(wall, false);
         Assert.Equal(wall, aim.GetColliderRaycastIgnored());
+        wall.isTrigger = true;
+        Assert.Equal(target, aim.GetColliderRaycastIgnored(3, QueryTriggerInteraction.Ignore));
 
         aim.Activate(false);
         Assert.False(aim.DetectWithRaycast(wall) || aim.DetectWithCameraFrustum(wall));

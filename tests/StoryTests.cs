@@ -109,9 +109,10 @@ public class StoryTests : GameTest
 
         h.story.ChooseText(new[] { Line("", "intro_1", 2), Line("", "intro_2", 3), Line("", "intro_3", 4) });
         Engine.Run(5);
+        Assert.True(Played("Voice"));
         h.story.SkipText();
         Assert.Equal(new[] { 1, 1, 1 }, fired[2..]);
-        Assert.True(!canvas.enabled && !body.isKinematic);
+        Assert.True(!canvas.enabled && !body.isKinematic && !Played("Voice"));
     }
 
     [Fact]
