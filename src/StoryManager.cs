@@ -167,10 +167,11 @@ public class StoryManager : MonoBehaviour
         // Dequeue and execute each story until the queue is empty
         while (descriptionQueue.Count > 0)
         {
-            // Execute UnityEvent if present
+            // Execute UnityEvent if present, and stop the line's voice
             if (currentStory != null)
             {
                 currentStory.unityEvent?.Invoke();
+                AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
             }
             currentStory = descriptionQueue.Dequeue();
         }

@@ -107,12 +107,18 @@ public class StoryTests : GameTest
         h.next.onClick.Invoke();
         Assert.True(fired[1] == 1 && !canvas.enabled && !body.isKinematic && h.line.text == "");
 
-        h.story.ChooseText(new[] { Line("", "intro_1", 2), Line("", "intro_2", 3), Line("", "intro_3", 4) });
+        h.story.ChooseText(new[] { Line("mom", "intro_1", 2), Line("", "intro_2", 3), Line("", "intro_3", 4) });
         Engine.Run(5);
-        Assert.True(Played("Voice"));
+        Assert.True(Played("mom"));
         h.story.SkipText();
         Assert.Equal(new[] { 1, 1, 1 }, fired[2..]);
-        Assert.True(!canvas.enabled && !body.isKinematic && !Played("Voice"));
+        Assert.True(!canvas.enabled && !body.isKinematic && !Played("mom"));
+
+        h.story.ChooseText(new[] { Line("", "intro_1", 2) });
+        Engine.Run(5);
+        Assert.True(Played("Voice"));
+        h.story.EndText();
+        Assert.False(Played("Voice"));
     }
 
     [Fact]
