@@ -171,7 +171,7 @@ public class StoryManager : MonoBehaviour
             if (currentStory != null)
             {
                 currentStory.unityEvent?.Invoke();
-                AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
+                AudioManager.Instance.StopSound(VoiceOf(currentStory), this);
             }
             currentStory = descriptionQueue.Dequeue();
         }
@@ -189,7 +189,7 @@ public class StoryManager : MonoBehaviour
         if (currentStory != null)
         {
         currentStory.unityEvent?.Invoke();
-            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
+            AudioManager.Instance.StopSound(VoiceOf(currentStory), this);
             // Left behind, so EndText or the next dialogue does not fire its event again.
             currentStory = null;
         }
@@ -256,7 +256,7 @@ public class StoryManager : MonoBehaviour
         if (currentStory != null)
         {
             currentStory.unityEvent?.Invoke();
-            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey == string.Empty ? dialogueSound : currentStory.nameLocalizationKey, this);
+            AudioManager.Instance.StopSound(VoiceOf(currentStory), this);
         }
         else
         {
@@ -283,6 +283,11 @@ public class StoryManager : MonoBehaviour
 
         fade = false;
     }
+
+    /// <summary>
+    /// The looped voice a line plays while typed: its speaker name key, or dialogueSound without one.
+    /// </summary>
+    private string VoiceOf(Story story) => story.nameLocalizationKey == string.Empty ? dialogueSound : story.nameLocalizationKey;
 
     IEnumerator WriteText(string textToWrite, float duration = 0.001f)
     {
