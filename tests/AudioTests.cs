@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 36 (sounds) and 37 (music).
+// Sounds and music.
 public class AudioTests : GameTest
 {
     static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(1000 * seconds), 1, 1000, false);

@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using TMPro;
 using Xunit;
 
-// Jobs 14 (prompt), 31 (preference branch) and 32 (accelerator).
+// The prompt, the preference branch and the accelerator.
 public class CoreTests : GameTest
 {
     [Fact]

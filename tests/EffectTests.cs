@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using Xunit;
 using static MenuTests;
 
-// Jobs 24 (monster), 26-30 (camera and effects), 34 (canvas scaler) and 35 (dropdown sample).
+// The monster, camera and effects, the canvas scaler and the dropdown sample.
 public class EffectTests : GameTest
 {
     private static T At<T>(string name, Vector3 at, float size = 0.2f) where T : Component

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 4 (scene loading), 21 (door) and 33 (resolution).
+// Scene loading, the door and the resolution.
 public class GameClassTests : GameTest
 {
     [Fact]

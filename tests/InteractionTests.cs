@@ -7,7 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 17-20, 22 and 23: activators, homework, consume, microwave, trash can and items, with the player rig,
+// Activators, homework, consume, microwave, trash can and items, with the player rig,
 // an AudioManager and the prompt's TextManager in the scene.
 public class InteractionTests : GameTest
 {

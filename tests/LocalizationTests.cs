@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 3: language (LocaleSelector, LocalizationCustom).
+// Language (LocaleSelector, LocalizationCustom).
 public class LocalizationTests : GameTest
 {
     private static string Get(string key)

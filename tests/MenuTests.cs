@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1 (main menu) and 5 (pause).
+// The main menu and the pause menu.
 public class MenuTests : GameTest
 {
     // An AudioManager with a one-second clip per sound name, as the scenes hold it.

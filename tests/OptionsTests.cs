@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 2 (options menu).
+// The options menu.
 public class OptionsTests : GameTest
 {
     static T Control<T>(GameObject parent) where T : Component => Make<T>(null, parent.transform);

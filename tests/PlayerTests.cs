@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 6-13: the player rig (Rig.Build) driven by held input through the frame loop.
+// The player rig (Rig.Build) driven by held input through the frame loop.
 public class PlayerTests : GameTest
 {
     private static Player Setup(System.Action extra = null)

@@ -34,7 +34,7 @@ internal class House
     private static T Add<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 }
 
-// Jobs 15 (notes), 16 (dialogue) and 25 (cinematic).
+// Notes, dialogue and cinematics.
 public class StoryTests : GameTest
 {
     [Fact]
