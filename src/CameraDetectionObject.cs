@@ -42,9 +42,9 @@ public class CameraDetectionObject : MonoBehaviour
         }
     }
 
-    public void Detected(bool d)
+    public void Detected(bool value)
     {
-        detected = d;
+        detected = value;
     }
 
     public void DoEvent()

@@ -671,12 +671,12 @@ public class Player : MonoBehaviour
             targetRotation = Quaternion.LookRotation(position - point.position);
             euler = targetRotation.eulerAngles;
 
-            Vector3 direct = new Vector3(euler.x, point.rotation.eulerAngles.y, point.rotation.eulerAngles.z);
-            Vector3 parent = new Vector3(transform.rotation.eulerAngles.x, euler.y, transform.rotation.eulerAngles.z);
-            point.rotation = Quaternion.Slerp(point.rotation, Quaternion.Euler(direct), speed * Time.deltaTime);
+            Vector3 newPointRotation = new Vector3(euler.x, point.rotation.eulerAngles.y, point.rotation.eulerAngles.z);
+            Vector3 newPlayerRotation = new Vector3(transform.rotation.eulerAngles.x, euler.y, transform.rotation.eulerAngles.z);
+            point.rotation = Quaternion.Slerp(point.rotation, Quaternion.Euler(newPointRotation), speed * Time.deltaTime);
             // Kept in pitch so Update goes on from the turned camera once it moves again.
             pitch = Mathf.DeltaAngle(0, point.localEulerAngles.x);
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(parent), speed * Time.deltaTime);
+            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(newPlayerRotation), speed * Time.deltaTime);
             yield return null;
         }
    }
@@ -689,16 +689,16 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Returns true for a null or zero-length array and false for any array with elements.
     /// </summary>
-    private bool IsArrayEmpty(Collider[] essenceArray)
+    private bool IsArrayEmpty(Collider[] array)
     {
-        if (essenceArray == null || essenceArray.Length == 0)
+        if (array == null || array.Length == 0)
         {
             return true;
         }
 
-        for (int i = 0; i < essenceArray.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            if (essenceArray[i] != null)
+            if (array[i] != null)
             {
                 return false;
             }

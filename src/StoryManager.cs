@@ -302,9 +302,9 @@ public class StoryManager : MonoBehaviour
             AudioManager.Instance.PlaySoundLooped(currentStory.nameLocalizationKey, this);
         }
 
-        foreach (var Letter in textToWrite)
+        foreach (var letter in textToWrite)
         {
-            description.text += Letter;
+            description.text += letter;
             yield return new WaitForSeconds(duration);
         }
 
