@@ -376,7 +376,7 @@ public class MonsterAI : MonoBehaviour
             // duplicates or Add throws.
             string message = messages[UnityEngine.Random.Range(0, messages.Count)];
             warningTexts[i].text = message;
-            warningTexts[i].color = new Color(1, 0, 0, 1);
+            warningTexts[i].color = Color.red;
             warningTexts[i].transform.localScale = Vector3.one;
 
             pairs.Add(warningTexts[i], message);

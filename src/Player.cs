@@ -368,11 +368,6 @@ public class Player : MonoBehaviour
             {
                 sprintCooldown = sprintCooldownReset;
             }
-
-            if (useSprintBar && !unlimitedSprint)
-            {
-                float sprintRemainingPercent = sprintRemaining / sprintDuration;
-            }
         }
         // Jump
         if (enableJump && Input.GetButtonDown("Jump") && isGrounded)
@@ -585,7 +580,7 @@ public class Player : MonoBehaviour
                 Debug.DrawRay(transform.position, transform.TransformDirection(Vector3.up) * hit.distance, Color.yellow);
                 canSprint = true;
                 isHiding = false;
-                transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(originalScale.x, originalScale.y, originalScale.z), crouchSharpness * Time.deltaTime);
+                transform.localScale = Vector3.Lerp(transform.localScale, originalScale, crouchSharpness * Time.deltaTime);
                 walkSpeed = originalWalkSpeed;
             }
             else
@@ -662,7 +657,7 @@ public class Player : MonoBehaviour
         Transform point = playerCamera.transform;
         Quaternion targetRotation = Quaternion.LookRotation(position - point.position);
 
-      Vector3 euler = new Vector3(0f, 0f, 0f);
+      Vector3 euler = Vector3.zero;
         // Loops until the camera rotation exactly equals the target, which is recomputed every
         // frame from the camera's current position. The camera takes only the pitch and the body
         // only the yaw, each Slerped by speed * deltaTime.

@@ -18,7 +18,7 @@ public class SetResolution : MonoBehaviour
     private void AdjustAspectRatio()
     {
         float targetAspect = 1f;
-        float windowAspect = (float)Screen.width / (float)Screen.height;
+        float windowAspect = (float)Screen.width / Screen.height;
         float scaleHeight = windowAspect / targetAspect;
 
         Camera camera = Camera.main;

@@ -335,7 +335,7 @@ public class StoryManager : MonoBehaviour
 
         Quaternion targetRotation = Quaternion.LookRotation(position - point.position);
 
-        Vector3 targetRotationInEuler = new Vector3(0, 0, 0);
+        Vector3 targetRotationInEuler = Vector3.zero;
         while (point.rotation != targetRotation)
         {
             targetRotation = Quaternion.LookRotation(position - point.position);
