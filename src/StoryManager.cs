@@ -184,8 +184,7 @@ public class StoryManager : MonoBehaviour
     {
             canvas.enabled = true;
 
-        // A line's voice sound is keyed by its speaker name key, as in WriteText, so this stops
-        // the voice of the line being left.
+        // VoiceOf names the voice WriteText plays, so this stops the voice of the line being left.
         if (currentStory != null)
         {
         currentStory.unityEvent?.Invoke();
@@ -291,16 +290,8 @@ public class StoryManager : MonoBehaviour
 
     IEnumerator WriteText(string textToWrite, float duration = 0.001f)
     {
-        // Lines without a speaker loop dialogueSound, otherwise the sound named by the speaker key
-        // loops; the same choice stops it after the last letter.
-        if (currentStory.nameLocalizationKey == string.Empty)
-        {
-            AudioManager.Instance.PlaySoundLooped(dialogueSound, this);
-        }
-        else
-        {
-            AudioManager.Instance.PlaySoundLooped(currentStory.nameLocalizationKey, this);
-        }
+        // The line's voice loops while it types and stops after the last letter.
+        AudioManager.Instance.PlaySoundLooped(VoiceOf(currentStory), this);
 
         foreach (var letter in textToWrite)
         {
@@ -313,14 +304,7 @@ public class StoryManager : MonoBehaviour
             canContinue = true;
         }
 
-        if (currentStory.nameLocalizationKey == string.Empty)
-        {
-            AudioManager.Instance.StopSound(dialogueSound, this);
-        }
-        else
-        {
-            AudioManager.Instance.StopSound(currentStory.nameLocalizationKey, this);
-        }
+        AudioManager.Instance.StopSound(VoiceOf(currentStory), this);
     }
 
     /// <summary>
